@@ -1,0 +1,10 @@
+using UnityEngine;
+
+namespace Talvovik
+{
+	/// <summary>
+	/// Callers may pass only the result, in which case detailProfile is null, so handlers must
+	/// check it.
+	/// </summary>
+	public delegate void DetailProfileDelegate(OrangeResult result, DetailProfileInfo detailProfile = null);
+}
