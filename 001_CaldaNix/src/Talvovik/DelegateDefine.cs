@@ -7,4 +7,9 @@ namespace Talvovik
 	/// check it.
 	/// </summary>
 	public delegate void DetailProfileDelegate(OrangeResult result, DetailProfileInfo detailProfile = null);
+
+	/// <summary>
+	/// Answer of an SDK call that gives only its result.
+	/// </summary>
+	public delegate void OrangeDelegate(OrangeResult result);
 }

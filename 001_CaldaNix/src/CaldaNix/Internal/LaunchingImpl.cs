@@ -68,13 +68,13 @@ namespace CaldaNix.Internal
                     // ends the coroutine before the callback is reached.
                     if (!string.IsNullOrEmpty(LaunchingInfo.Error))
                     {
-                        handlerResult = new OrangeResult(OrangeResult.Code.RESULT_ERROR_LAUNCHING_SERVER, LaunchingInfo.ErrorMessage, System.Convert.ToInt32(LaunchingInfo.Error));
+                        handlerResult = new OrangeResult((int)ResultCode.RESULT_ERROR_LAUNCHING_SERVER, LaunchingInfo.ErrorMessage, System.Convert.ToInt32(LaunchingInfo.Error));
                     }
                 }
             }
             else
             {
-                handlerResult = new OrangeResult(OrangeResult.Code.RESULT_ERROR_SERVER_RESPONSE, null, 0);
+                handlerResult = new OrangeResult((int)ResultCode.RESULT_ERROR_SERVER_RESPONSE, null, 0);
             }
             
             // Every path reaches this call with a non-null result.
@@ -114,56 +114,56 @@ namespace CaldaNix.Internal
             switch (state)
             {
                 case LaunchingState.STATE_LAUNCHING_OK:
-                    result = new OrangeResult(OrangeResult.Code.RESULT_SUCCESS, null, 0);
+                    result = new OrangeResult((int)ResultCode.RESULT_SUCCESS, null, 0);
                     break;
                     
                 case LaunchingState.STATE_LAUNCHING_GAMEINFO_FAIL:
-                    result = new OrangeResult(OrangeResult.Code.RESULT_ERROR_GAMEINFO, LaunchingInfo.StateMessage, 0);
+                    result = new OrangeResult((int)ResultCode.RESULT_ERROR_GAMEINFO, LaunchingInfo.StateMessage, 0);
                     break;
                     
                 case LaunchingState.STATE_LAUNCHING_CLIENT_VERSION_FAIL:
-                    result = new OrangeResult(OrangeResult.Code.RESULT_ERROR_CLIENT_VERSION, LaunchingInfo.StateMessage, 0);
+                    result = new OrangeResult((int)ResultCode.RESULT_ERROR_CLIENT_VERSION, LaunchingInfo.StateMessage, 0);
                     break;
                     
                 case LaunchingState.STATE_LAUNCHING_CLIENT_LATEST_VERSION_EXIST:
-                    result = new OrangeResult(OrangeResult.Code.RESULT_ERROR_CLIENT_LATEST_VERSION_EXIST, LaunchingInfo.StateMessage, 0);
+                    result = new OrangeResult((int)ResultCode.RESULT_ERROR_CLIENT_LATEST_VERSION_EXIST, LaunchingInfo.StateMessage, 0);
                     break;
                     
                 case LaunchingState.STATE_LAUNCHING_DRAMETOR_INSPECTION:
-                    result = new OrangeResult(OrangeResult.Code.RESULT_ERROR_DRAMETOR_INSPECTION, LaunchingInfo.StateMessage, 0);
+                    result = new OrangeResult((int)ResultCode.RESULT_ERROR_DRAMETOR_INSPECTION, LaunchingInfo.StateMessage, 0);
                     break;
                     
                 case LaunchingState.STATE_LAUNCHING_GAME_INSPECTION:
-                    result = new OrangeResult(OrangeResult.Code.RESULT_ERROR_GAME_INSPECTION, LaunchingInfo.StateMessage, 0);
+                    result = new OrangeResult((int)ResultCode.RESULT_ERROR_GAME_INSPECTION, LaunchingInfo.StateMessage, 0);
                     break;
                     
                 case LaunchingState.STATE_LAUNCHING_PLATFORM_INSPECTION:
-                    result = new OrangeResult(OrangeResult.Code.RESULT_ERROR_PLATFORM_INSPECTION, LaunchingInfo.StateMessage, 0);
+                    result = new OrangeResult((int)ResultCode.RESULT_ERROR_PLATFORM_INSPECTION, LaunchingInfo.StateMessage, 0);
                     break;
                     
                 case LaunchingState.STATE_LAUNCHING_RESOURCE_UPDATE_FAIL:
-                    result = new OrangeResult(OrangeResult.Code.RESULT_ERROR_RESOURCE_UPDATE, LaunchingInfo.StateMessage, 0);
+                    result = new OrangeResult((int)ResultCode.RESULT_ERROR_RESOURCE_UPDATE, LaunchingInfo.StateMessage, 0);
                     break;
                     
                 case LaunchingState.STATE_LAUNCHING_BLOCKED_DEVICE:
-                    result = new OrangeResult(OrangeResult.Code.RESULT_ERROR_BLOCKED_DEVICE, LaunchingInfo.StateMessage, 0);
+                    result = new OrangeResult((int)ResultCode.RESULT_ERROR_BLOCKED_DEVICE, LaunchingInfo.StateMessage, 0);
                     break;
                     
                 case LaunchingState.STATE_LAUNCHING_NOT_USABLE_DEVICE:
-                    result = new OrangeResult(OrangeResult.Code.RESULT_ERROR_NOT_USABLE_DEVICE, LaunchingInfo.StateMessage, 0);
+                    result = new OrangeResult((int)ResultCode.RESULT_ERROR_NOT_USABLE_DEVICE, LaunchingInfo.StateMessage, 0);
                     break;
                     
                 case LaunchingState.STATE_LAUNCHING_SERVICE_CLOSED:
-                    result = new OrangeResult(OrangeResult.Code.RESULT_ERROR_SERVICE_CLOSED, LaunchingInfo.StateMessage, 0);
+                    result = new OrangeResult((int)ResultCode.RESULT_ERROR_SERVICE_CLOSED, LaunchingInfo.StateMessage, 0);
                     break;
 
                 case LaunchingState.STATE_LAUNCHING_INTERNAL_ERROR:
-                    result = new OrangeResult(OrangeResult.Code.RESULT_ERROR_INTERNAL, LaunchingInfo.StateMessage, 0);
+                    result = new OrangeResult((int)ResultCode.RESULT_ERROR_INTERNAL, LaunchingInfo.StateMessage, 0);
                     break;
                     
                 // Reached for NON_STATE (-1) and for any parsed number not listed above.
                 default:
-                    result = new OrangeResult(OrangeResult.Code.RESULT_ERROR_LAUNCHING_UNKNOWN, "Unknown Launching Error", 0);
+                    result = new OrangeResult((int)ResultCode.RESULT_ERROR_LAUNCHING_UNKNOWN, "Unknown Launching Error", 0);
                     break;
             }
             

@@ -311,12 +311,15 @@ namespace CaldaNix.Internal
         }
         
         /// <summary>
+        /// The environment variable ORANGE_SERVER_ADDRESS, when set, points it at another server.
         /// Unlisted zones get the alpha KR address.
         /// </summary>
         public static string ServerAddress
         {
             get
             {
+                string address = Environment.GetEnvironmentVariable("ORANGE_SERVER_ADDRESS");
+                if (!string.IsNullOrEmpty(address)) return address;
                 switch(Zone)
                 {
                     case Talvovik.ServiceZone.DEV_KR:  return DOMAIN_LH_DEV_KR;

@@ -1,0 +1,13 @@
+namespace CaldaNix
+{
+	/// <summary>
+	/// Log Level of OrangeLog
+	/// </summary>
+	public enum LogLevelType
+	{
+		DEBUG,
+		INFO,
+		WARN,
+		ERROR
+	}
+}

@@ -1,0 +1,9 @@
+namespace Talvovik
+{
+	/// <summary>
+	/// Login Type
+	/// </summary>
+	public enum LoginType : int
+	{
+	}
+}
