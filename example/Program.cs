@@ -1,5 +1,5 @@
 // The example: does the engine's and the game's part, no more.
-//   sdk <gameNo> <gameId> <gameVersion> [language]
+//   sdk <gameNo> <gameId> <gameVersion> [language] [gameInfoString]
 using System;
 using System.Threading;
 using CaldaNix;
@@ -23,6 +23,19 @@ RunFrames(() => loaded != null);
 Print("LoadLaunchingInfo", loaded);
 if (loaded.IsSuccess())
 	Print("GetLaunchingState", orange.GetComponent<ILaunching>().GetLaunchingState());
+
+if (args.Length > 5)
+{
+	OrangeResult login = null;
+	orange.GetComponent<IAuth>().Login(args[5], result => login = result);
+	Print("Login", login);
+	Console.WriteLine("IsLoggedIn {0}, MemberNo {1}, Ticket {2}, GameInfoString {3}", orange.IsLoggedIn, orange.MemberNo, orange.Ticket, orange.GameInfoString);
+	DateTime end = DateTime.Now.AddSeconds(15);
+	RunFrames(() => orange.GameInfoString != args[5] || DateTime.Now > end);
+	Console.WriteLine("After renewal: Ticket {0}, GameInfoString {1}", orange.Ticket, orange.GameInfoString);
+	orange.GetComponent<IAuth>().Logout();
+	Console.WriteLine("After logout: IsLoggedIn {0}", orange.IsLoggedIn);
+}
 
 static void Print(string call, OrangeResult result)
 {

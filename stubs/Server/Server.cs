@@ -1,4 +1,5 @@
-// Stand-in for the game's servers: the launch server at POST /lh.
+// Stand-in for the game's servers: the launch server at POST /lh, and the ticket renewal server at
+// POST /identifier/toast/refresh.
 using System.Buffers.Binary;
 using System.Text;
 using System.Text.Json;
@@ -32,6 +33,16 @@ public static class Server
 			MemoryStream body = new MemoryStream();
 			await request.Body.CopyToAsync(body);
 			return Results.Bytes(Launching(body.ToArray(), games), "application/octet-stream");
+		});
+		int renewals = 0;
+		app.MapPost("/identifier/toast/refresh", async (HttpRequest request) =>
+		{
+			IFormCollection form = request.HasFormContentType ? await request.ReadFormAsync() : FormCollection.Empty;
+			string[] values = new[] { "memberno", "gameid", "accesstoken", "webidentifier" }.Select(name => form[name].ToString()).ToArray();
+			if (values.Any(string.IsNullOrEmpty))
+				return Results.Text("memberno, gameid, accesstoken and webidentifier are required", statusCode: 400);
+			int renewal = Interlocked.Increment(ref renewals);
+			return Results.Json(new { accessToken = values[2].Split('~')[0] + "~" + renewal, webTicket = values[3].Split('~')[0] + "~" + renewal });
 		});
 		app.Start();
 		return app;

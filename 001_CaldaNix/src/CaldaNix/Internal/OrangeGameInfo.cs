@@ -335,11 +335,14 @@ namespace CaldaNix.Internal
         /// <summary>
         /// Only REAL_KR maps to the real address. DEV_KR, ALPHA_JP, ALPHA_KR and every other zone,
         /// REAL_US included, get the alpha address.
+        /// The environment variable ORANGE_TICKET_RENEWAL_ADDRESS, when set, points it elsewhere.
         /// </summary>
         public static string TicketRenewalServerAddress
         {
             get
             {
+                string address = Environment.GetEnvironmentVariable("ORANGE_TICKET_RENEWAL_ADDRESS");
+                if (!string.IsNullOrEmpty(address)) return address;
                 switch (Zone)
                 {
                 case Talvovik.ServiceZone.DEV_KR:  return DOMAIN_KIWI_ALPHA_KR;
