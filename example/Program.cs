@@ -1,12 +1,20 @@
 // The example: does the engine's and the game's part, no more.
 //   sdk <gameNo> <gameId> <gameVersion> [language] [gameInfoString]
+//   download <baseUrl> <cacheFolder> <path:version:kind>...
 using System;
+using System.Linq;
 using System.Threading;
 using CaldaNix;
 using CaldaNix.Internal;
 using Talvovik;
 using Talvovik.Component;
 using UnityEngine;
+
+if (args[0] == "download")
+{
+	Download(args);
+	return;
+}
 
 OrangeImpl orange = new OrangeImpl();
 if (!orange.Init(int.Parse(args[1]), args[2], args[3], MarketType.FACEBOOK, ServiceZone.ALPHA_KR, Platform.WEB))
@@ -35,6 +43,21 @@ if (args.Length > 5)
 	Console.WriteLine("After renewal: Ticket {0}, GameInfoString {1}", orange.Ticket, orange.GameInfoString);
 	orange.GetComponent<IAuth>().Logout();
 	Console.WriteLine("After logout: IsLoggedIn {0}", orange.IsLoggedIn);
+}
+
+static void Download(string[] args)
+{
+	GameObject gameObject = new GameObject("Downloads");
+	UDownloadList list = (UDownloadList)gameObject.AddComponent(typeof(UDownloadList));
+	foreach (string[] item in args.Skip(3).Select(arg => arg.Split(':')))
+		list.AddPath(item[0], int.Parse(item[1]), Enum.Parse<UDownloadList.Bundle>(item[2]));
+	UDownload download = (UDownload)gameObject.AddComponent(typeof(UDownload));
+	UDownload.Node node = new UDownload.Node(list, args[1], args[2]);
+	node._loader = (path, job) => Console.WriteLine("Loaded {0} from {1}", path, UDownload._jobs[job]._item._cachePath);
+	download._nodes.Add(node);
+
+	RunFrames(() => list.remains == 0 && UDownload._jobs.All(job => job._item == null));
+	Console.WriteLine("count {0}, downloads {1}, remains {2}, _downloadFails {3}", list.count, list.downloads, list.remains, list._downloadFails);
 }
 
 static void Print(string call, OrangeResult result)

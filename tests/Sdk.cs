@@ -10,12 +10,13 @@ using UnityEngine;
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
 
 /// <summary>
-/// The stand-in server on a free loopback port, and one SDK initialised against it, as a game
-/// would hold it.
+/// The stand-in server on a free loopback port, serving the files of a new folder, and one SDK
+/// initialised against it, as a game would hold it.
 /// </summary>
 static class Sdk
 {
-	public static readonly string Address = global::Server.Start(0).Urls.First();
+	public static readonly string Files = System.IO.Directory.CreateTempSubdirectory().FullName;
+	public static readonly string Address = global::Server.Start(0, Files).Urls.First();
 	public static readonly OrangeImpl Orange = Init(new OrangeImpl());
 
 	public static OrangeImpl Init(OrangeImpl orange)

@@ -1,5 +1,7 @@
-// Stand-in for the game's servers: the launch server at POST /lh, and the ticket renewal server at
-// POST /identifier/toast/refresh.
+// Stand-in for the game's servers: the launch server at POST /lh, the ticket renewal server at
+// POST /identifier/toast/refresh, and the server that holds the asset bundles (GET, the files of a
+// folder).
+using Microsoft.Extensions.FileProviders;
 using System.Buffers.Binary;
 using System.Text;
 using System.Text.Json;
@@ -8,11 +10,11 @@ using System.Web;
 public static class Server
 {
 	/// <summary>
-	/// Server &lt;port&gt;
+	/// Server &lt;port&gt; [folder of the asset bundles]; logs each request.
 	/// </summary>
 	public static void Main(string[] args)
 	{
-		WebApplication app = Start(int.Parse(args[0]));
+		WebApplication app = Start(int.Parse(args[0]), args.Length > 1 ? args[1] : null, true);
 		Console.WriteLine("Listening on " + app.Urls.First());
 		app.WaitForShutdown();
 	}
@@ -20,12 +22,15 @@ public static class Server
 	/// <summary>
 	/// Starts on 127.0.0.1 at port, or at a free port for 0; app.Urls gives the address.
 	/// </summary>
-	public static WebApplication Start(int port)
+	public static WebApplication Start(int port, string files = null, bool log = false)
 	{
 		WebApplicationBuilder builder = WebApplication.CreateSlimBuilder();
-		builder.Logging.ClearProviders();
+		if (!log)
+			builder.Logging.ClearProviders();
 		builder.WebHost.UseUrls("http://127.0.0.1:" + port);
 		WebApplication app = builder.Build();
+		if (files != null)
+			app.UseStaticFiles(new StaticFileOptions { FileProvider = new PhysicalFileProvider(Path.GetFullPath(files)), ServeUnknownFileTypes = true });
 		Dictionary<string, JsonElement> games = JsonSerializer.Deserialize<Dictionary<string, JsonElement>>(File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "launching.json")));
 
 		app.MapPost("/lh", async (HttpRequest request) =>

@@ -1,4 +1,5 @@
-// Stand-in for the Unity engine: the application, the device, the log and the web player's socket policy.
+// Stand-in for the Unity engine: the application and its platform, Mathf, the device, the log
+// and the web player's socket policy.
 using System;
 using System.Net.Sockets;
 using System.Runtime.InteropServices;
@@ -17,12 +18,39 @@ namespace UnityEngine
 			get { return false; }
 		}
 
+		public static RuntimePlatform platform
+		{
+			get { return OperatingSystem.IsWindows() ? RuntimePlatform.WindowsPlayer : OperatingSystem.IsMacOS() ? RuntimePlatform.OSXPlayer : RuntimePlatform.LinuxPlayer; }
+		}
+
 		/// <summary>
 		/// A web page would run the named script function; here the call is printed.
 		/// </summary>
 		public static void ExternalCall(string functionName, params object[] args)
 		{
 			Console.WriteLine("{0}({1})", functionName, string.Join(", ", args));
+		}
+	}
+
+	public enum RuntimePlatform
+	{
+		OSXPlayer,
+		WindowsPlayer,
+		IPhonePlayer,
+		Android,
+		LinuxPlayer
+	}
+
+	public static class Mathf
+	{
+		public static int Min(int a, int b)
+		{
+			return a < b ? a : b;
+		}
+
+		public static int Max(int a, int b)
+		{
+			return a > b ? a : b;
 		}
 	}
 
