@@ -12,7 +12,10 @@ namespace UnityEngine
 
 	public class GameObject
 	{
-		private static readonly List<MonoBehaviour> components = new List<MonoBehaviour>();
+		/// <summary>
+		/// The Update of every added component that has one, found once when it is added.
+		/// </summary>
+		private static readonly List<Action> updates = new List<Action>();
 		public string name;
 
 		public GameObject(string name)
@@ -31,7 +34,9 @@ namespace UnityEngine
 				if (!field.IsDefined(typeof(NonSerializedAttribute)) && field.GetValue(component) == null && field.FieldType.IsGenericType && field.FieldType.GetGenericTypeDefinition() == typeof(List<>))
 					field.SetValue(component, Activator.CreateInstance(field.FieldType));
 			}
-			components.Add(component);
+			MethodInfo update = type.GetMethod("Update", BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null);
+			if (update != null)
+				updates.Add((Action)Delegate.CreateDelegate(typeof(Action), component, update));
 			return component;
 		}
 
@@ -45,12 +50,8 @@ namespace UnityEngine
 		{
 			Time.deltaTime = (float)clock.Elapsed.TotalSeconds;
 			clock.Restart();
-			foreach (MonoBehaviour component in components.ToArray())
-			{
-				MethodInfo update = component.GetType().GetMethod("Update", BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null);
-				if (update != null)
-					update.Invoke(component, null);
-			}
+			foreach (Action update in updates.ToArray())
+				update();
 		}
 	}
 
