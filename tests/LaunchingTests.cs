@@ -1,3 +1,8 @@
+using System.Net;
+using System.Net.Sockets;
+using System.Text;
+using System.Text.RegularExpressions;
+using System.Threading;
 using CaldaNix;
 using CaldaNix.Internal;
 using CaldaNix.Internal.Network;
@@ -31,6 +36,40 @@ public class LaunchingTests
 		OrangeResult state = Sdk.Orange.GetComponent<ILaunching>().GetLaunchingState();
 		Assert.Equal((int)ResultCode.RESULT_ERROR_GAME_INSPECTION, state.Code);
 		Assert.Equal("Game inspection until 18:00.", state.Message);
+	}
+
+	[Fact]
+	public void LoadStartedWhileAnotherAwaitsItsAnswerWaitsItsTurn()
+	{
+		ILaunching launching = Sdk.Orange.GetComponent<ILaunching>();
+		Sdk.RunFrames(() => Connector.Instance.IsValidConnection);
+		TcpListener listener = new TcpListener(IPAddress.Loopback, 0);
+		listener.Start();
+		OrangeLink.Init("http://localhost:" + ((IPEndPoint)listener.LocalEndpoint).Port + "/lh");
+		try
+		{
+			OrangeResult first = null, second = null;
+			using (TcpClient server = listener.AcceptTcpClient())
+			{
+				launching.LoadLaunchingInfo(result => first = result);
+				Sdk.RunFrames(() => server.Available > 0);
+				launching.LoadLaunchingInfo(result => second = result);
+				for (int i = 0; i < 20; i++)
+				{
+					UnityEngine.GameObject.Frame();
+					Thread.Sleep(10);
+				}
+				byte[] received = new byte[server.Available];
+				server.GetStream().ReadExactly(received);
+				Assert.Single(Regex.Matches(Encoding.ASCII.GetString(received), "POST /lh"));
+			}
+			Sdk.RunFrames(() => first != null && second != null);
+		}
+		finally
+		{
+			listener.Stop();
+			OrangeLink.Init(Sdk.Address + "/lh");
+		}
 	}
 
 	[Fact]

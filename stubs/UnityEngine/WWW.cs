@@ -22,9 +22,9 @@ namespace UnityEngine
 
 	/// <summary>
 	/// A GET, or a form POST, that starts at once; isDone turns true when the answer is in, and
-	/// error holds the failure or a status other than 2xx.
+	/// error holds the failure or a status other than 2xx. Dispose lets go of the answer.
 	/// </summary>
-	public class WWW
+	public class WWW : IDisposable
 	{
 		private static readonly HttpClient client = new HttpClient();
 		private volatile bool done;
@@ -98,6 +98,11 @@ namespace UnityEngine
 		public AssetBundle assetBundle
 		{
 			get { return new AssetBundle { mainAsset = new TextAsset { bytes = bytes } }; }
+		}
+
+		public void Dispose()
+		{
+			bytes = null;
 		}
 	}
 

@@ -119,6 +119,7 @@ namespace CaldaNix.Internal
                     // again with the old values.
                     OrangeLog.Error("Failed to renew game infos.");
                 }
+                httpClient.Dispose();
             }
         }
     }

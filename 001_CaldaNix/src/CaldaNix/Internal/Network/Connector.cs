@@ -6,6 +6,7 @@ using System.Security.Authentication;
 using System.Security.Cryptography.X509Certificates;
 using System.Threading;
 using System.IO;
+using System.Runtime.CompilerServices;
 
 namespace CaldaNix.Internal.Network
 {
@@ -89,8 +90,10 @@ namespace CaldaNix.Internal.Network
         /// <summary>
         /// The TcpClient constructor connects synchronously, and its exceptions escape to the
         /// calling pool thread. Failures inside the try, or a scheme other than http or https,
-        /// leave IsValidConnection false. That flag is how callers see the failure.
+        /// leave IsValidConnection false. That flag is how callers see the failure. One connect runs
+        /// at a time: a second one, as from Reconnect, waits for the first to end.
         /// </summary>
+        [MethodImpl(MethodImplOptions.Synchronized)]
         public void Connect()
         {
             client = new TcpClient(uri.Host, uri.Port);

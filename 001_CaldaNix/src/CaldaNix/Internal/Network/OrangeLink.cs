@@ -77,8 +77,8 @@ namespace CaldaNix.Internal.Network
 
         /// <summary>
         /// Three pool items race. One connects. The other two call Reconnect if the connection is
-        /// still not valid after 4000 ms and 8000 ms. So a connect that hangs is restarted at about
-        /// 4 s and again at about 8 s.
+        /// still not valid after 4000 ms and 8000 ms. So a connect that hangs is closed at about 4 s
+        /// and again at about 8 s, and restarted once it has ended.
         /// </summary>
         private static void Connect()
         {

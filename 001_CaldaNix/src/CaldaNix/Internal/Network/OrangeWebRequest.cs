@@ -33,8 +33,6 @@ namespace CaldaNix.Internal.Network
         
         public OrangeWebRequest(string method, Uri uri)
         {
-            resetEvent.Set();
-            
             response = new OrangeWebResponse();
             this.method = method.ToUpper();
             this.uri = uri;
