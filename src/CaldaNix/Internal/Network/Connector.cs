@@ -79,11 +79,10 @@ namespace CaldaNix.Internal.Network
             this.uri = uri;
             this.IsValidConnection = false;
 
-            // Web player builds must prefetch a socket policy before connecting. This port equals
-            // OrangeGameInfo.POLICY_SERVER_PORT.
+            // Web player builds must prefetch a socket policy before connecting.
             if (UnityEngine.Application.isWebPlayer)
             {
-                SetPolicyServerPort(10843);
+                SetPolicyServerPort(OrangeGameInfo.POLICY_SERVER_PORT);
             }
         }
         
