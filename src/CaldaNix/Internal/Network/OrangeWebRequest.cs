@@ -117,8 +117,7 @@ namespace CaldaNix.Internal.Network
                             
                             response.ReadFromStream(stream);
                             
-                            int statusCode = response.status;
-                            if (statusCode == 200)
+                            if (response.status == 200)
                             {
                                 retryCount = maximumRetryCount;
                             }
