@@ -30,10 +30,10 @@ public static class UDownloadExtra {
 				if (item._bundle == UDownloadList.Bundle.ZippedBundle || item._bundle == UDownloadList.Bundle.ZippedRaw) {
 					UDownload._jobs[job]._url = node._path + Path.GetFileName(item._cachePath) + UDownloadList.ZipExtension + UDownloadList.BundleExtension;
 					if (item.IsCached(node, UDownload._jobs[job]._url)) {
-						int[] cs = node._caches[item._cachePath];
+						int[] cache = node._caches[item._cachePath];
 						// The cache entry holds {version, length}, so the path becomes
 						// "<dir>/<length>.<version>", e.g. ".../2048.3".
-						item._cachePath += '/' + cs[1].ToString() + '.' + cs[0];
+						item._cachePath += '/' + cache[1].ToString() + '.' + cache[0];
 						node.Loader(item._path, job);
 						list.RemoveDownloaded(item);
 						// RemoveDownloaded shrinks the list, so the same index now points at the
@@ -85,17 +85,17 @@ public static class UDownloadExtra {
 		if (node._caches == null) {
 			return false;
 		}
-		int[] ints;
-		if (!node._caches.TryGetValue(item._cachePath, out ints)) {
+		int[] cache;
+		if (!node._caches.TryGetValue(item._cachePath, out cache)) {
 			return false;
 		}
-		FileInfo info = new FileInfo(item._cachePath + '/' + ints[1] + '.' + ints[0]);
+		FileInfo info = new FileInfo(item._cachePath + '/' + cache[1] + '.' + cache[0]);
 		if (info.Exists) {
-			if (ints[0] == item._version) {
+			if (cache[0] == item._version) {
 				int length = (int)info.Length;
 				// The file must be at least the recorded length but under ten times it, e.g.
 				// recorded 1000 accepts 1000 to 9999 bytes.
-				if (ints[1] <= length && ints[1] * 10 > length) {
+				if (cache[1] <= length && cache[1] * 10 > length) {
 					return true;
 				}
 			}
