@@ -44,7 +44,7 @@ namespace CaldaNix.Internal
         private string              token = "";
         private string              authTicket = "";
 
-        private string              clientUuid = "abcdefghij0123456789";
+        private string              clientUdid = "abcdefghij0123456789";
         private string              marketCode = "";
         private string              storeId = "";
         /// <summary>
@@ -259,11 +259,11 @@ namespace CaldaNix.Internal
         {
             get
             {
-                return Instance.clientUuid;
+                return Instance.clientUdid;
             }
             set
             {
-                Instance.clientUuid = value;
+                Instance.clientUdid = value;
             }
         }
         
